@@ -15,5 +15,8 @@ namespace commun
 		{
 		}
 
+		public OException(string sMessage, Exception OInner) : base (sMessage, OInner)
+		{
+		}
 	}
 }

@@ -30,9 +30,9 @@ namespace configuration
         private string DirSauv;
         private string DirCtl;
 
-        public OConfig()
+        public OConfig(string sExecutable)
         {
-            DirApp = new System.IO.FileInfo(Application.ExecutablePath).DirectoryName;
+            DirApp = new System.IO.FileInfo(sExecutable).DirectoryName;
 
             DirSys = DirApp + "\\sys";
             DirDoc = DirApp + "\\doc";
@@ -52,6 +52,8 @@ namespace configuration
         }
         #region Les accesseurs
         public string sDirApp
+        { get { return DirApp; } }
+        public string sPathApp
         { get { return DirApp; } }
 
         /// <summary>
@@ -284,6 +286,22 @@ namespace configuration
         {
             // With no readable version this gives the product name followed by a trailing space.
             return Application.ProductName + " " + RecupVersionCfg();
+        }
+        public string RenvoiNomLogiciel()
+        {
+            return ((System.Reflection.AssemblyTitleAttribute)Attribute.GetCustomAttribute(System.Reflection.Assembly.GetExecutingAssembly(), typeof(System.Reflection.AssemblyTitleAttribute))).Title;
+        }
+        /// <summary>
+        /// Compares the signature computed from the installed files with the one the installation
+        /// recorded in the signature attribute of the cfg element.
+        /// </summary>
+        public void VerifSig(string sSignature)
+        {
+            XmlDocument doc = new XmlDocument();
+            doc.Load(new DirectoryInfo(sDirSys).GetFiles("*.cfg")[0].FullName);
+            XmlElement elt = (XmlElement)doc.GetElementsByTagName(Application.ProductName.ToLower())[0];
+            if (elt == null || elt.GetAttribute("signature") != sSignature)
+                throw new commun.OException("INSTALLATION ALTEREE: la signature de l'application ne correspond pas à celle de l'installation");
         }
         #endregion Les méthodes
         /// <summary>

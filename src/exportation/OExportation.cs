@@ -6,7 +6,7 @@
  * uses OConfCurr.sDirExp and the stored name.
  */
 using System;
-using ATIHZip = commun.ATIHZipLib64;
+using ATIHZip = commun.ZipLib64;
 using GestionArchivePop;
 
 namespace exportation

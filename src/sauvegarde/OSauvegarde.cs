@@ -22,7 +22,7 @@ namespace sauvegarde
     /// <summary>
     /// Classe de base contenant les methodes de sauvegarde
     /// </summary>
-    public class OSauvegarde:QUATEVIAZipLib64
+    public class OSauvegarde:ZipLib64
     {
        
         #region déclaration des variables privées
@@ -145,8 +145,8 @@ namespace sauvegarde
             {
                 // Relies on MajParam having set sNomSauvIn and sNomSauvOut; the in folder is
                 // archived before the out folder.
-                QUATEVIAZipLib64.ArchiverDossier(sDirIn, OConfCurr.sDirSauv + sNomSauvIn);
-                QUATEVIAZipLib64.ArchiverDossier(sDirOut, OConfCurr.sDirSauv + sNomSauvOut);
+                ZipLib64.ArchiverDossier(sDirIn, OConfCurr.sDirSauv + sNomSauvIn);
+                ZipLib64.ArchiverDossier(sDirOut, OConfCurr.sDirSauv + sNomSauvOut);
             }
             catch (Exception exc)
             {
@@ -190,7 +190,7 @@ namespace sauvegarde
             for (int iCptCollection = 0; iCptCollection < myCollection.Count; iCptCollection++)
             {
                 String sFicNom = myCollection[iCptCollection].ToString();
-                String[] sLigneFic = sFicNom.Split('\\');
+                String[] sLigneFic = sFicNom.Split('\\', '/');
                 // Only the short name is kept, so the files are flattened into temp2.
                 string sLigne = sLigneFic[sLigneFic.Length - 1];
 
@@ -210,7 +210,7 @@ namespace sauvegarde
             {
                 // The signature is computed over the copies found in temp2, not over the original
                 // paths.
-                sSngDATIM = UtilPOP.ControlIntegrite.CalculVersion(sZipWks);
+                sSngDATIM = new UtilPOP.ControlIntegrite().CalculVersion(sZipWks);
                 //Ecrit les signatures
                 myOutFile.WriteLine(sSngDATIM);
                 // The file ends up with two lines: this run's signature, then the value held in

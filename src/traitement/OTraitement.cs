@@ -9,9 +9,7 @@
  */
 using System;
 using System.Text;
-using RSF;
 using configuration;
-using ano;
 using sauvegarde;
 using exportation;
 using System.IO;
@@ -478,7 +476,7 @@ namespace traitement
 
             // Only the first matching file of each pattern in sDirSauvOut is exported; a pattern
             // with no match is skipped without error.
-            sListFicsSauv = new string[2] { "*.rsfa", "*.ano" };
+            sListFicsSauv = new string[2] { "*.rsfa", "*.ano-ace" };
 
             try
             {
@@ -535,7 +533,7 @@ namespace traitement
                 {
                     // Any failure is rethrown with a message naming the application signature and
                     // the caught exception's inner exception.
-                    return ControlIntegrite.CalculVersion(sAllFics);
+                    return new ControlIntegrite().CalculVersion(sAllFics);
                 }
                 catch (Exception exc)
                 {
@@ -564,7 +562,7 @@ namespace traitement
             try
             {
 
-                return ControlIntegrite.CalculVersion(sAllFics);
+                return new ControlIntegrite().CalculVersion(sAllFics);
             }
             catch (Exception exc)
             {

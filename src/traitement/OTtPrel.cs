@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
-using RSF;
 using System.Windows.Forms;
 
 using commun;
