@@ -42,6 +42,11 @@ int leclc(const char *rep, const char *ficfacture, const char *ficfacttemp, cons
 		int expected = record_length(line[0]);
 		line[len] = 0;
 		n++;
+		if (n == 1 && strncmp(line, "\xEF\xBB\xBF", 3) == 0) { /* byte order mark of the work file */
+			memmove(line, line + 3, len - 2);
+			len -= 3;
+			expected = record_length(line[0]);
+		}
 		if (len == 0) continue;
 		if (len == 59 || (expected && (int)len == expected))
 			fprintf(fout, "%s%s\n", letter, line);

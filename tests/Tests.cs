@@ -1,0 +1,198 @@
+// The project's tests: one per job of the main window, through the program's own classes as
+// ClassPp joins them, then the rules those jobs rest on. They run in a copy of bin/ (tests/run).
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Reflection;
+using System.Windows.Forms;
+using NUnit.Framework;
+using commun;
+using configuration;
+using traitement;
+
+[assembly: AssemblyProduct("preface")]
+
+[TestFixture]
+public class Tests
+{
+	static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
+
+	public static int Main(string[] args)
+	{
+		Environment.Exit(NUnit.ConsoleRunner.Runner.Main(args));
+		return 1;
+	}
+
+	static OConfig Conf() { return new OConfig(Dir + "/preface.exe"); }
+
+	static object Call(object o, string method, params object[] args)
+	{
+		try { return o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args); }
+		catch (TargetInvocationException e) { throw e.InnerException; }
+	}
+
+	static void Set(object o, string field, object value)
+	{
+		o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
+	}
+
+	// A header, two A records with their B, C and M records, and two faulty lines.
+	static string Invoice(string name, params string[] lines)
+	{
+		string path = Path.Combine(Path.GetTempPath(), name);
+		File.WriteAllText(path, string.Join("\r\n", lines) + "\r\n");
+		return path;
+	}
+
+	static string A(string finess, string secu) { return ("A" + finess + "1 " + secu + new string(' ', 5) + "000000000" + new string(' ', 8) + "01011970").PadRight(136, 'x'); }
+
+	static string GoodInvoice(string finess)
+	{
+		return Invoice(finess + ".rsf", "H".PadRight(59), A(finess, "1234567890123"), ("B" + finess).PadRight(110, '0'),
+			("C" + finess).PadRight(110, '0'), A(finess, "2345678901234"), ("M" + finess).PadRight(104, '0'),
+			"Cshort record", ("C" + finess).PadRight(109, '0'));
+	}
+
+	static OTraitement Run(OConfig conf, string file, string finess)
+	{
+		OTraitement tt = new OTraitement();
+		tt.OConf = conf;
+		tt.sFicEnt = file;
+		conf.RefreshDossiers();
+		tt.TraitFacture(finess, "3", "2008");
+		tt.Exportation();
+		tt.GestionFic(true);
+		tt.GestionSupprFic();
+		conf.DeleteDossiers();
+		return tt;
+	}
+
+	[Test]
+	public void StartUpAcceptsTheInstalledFilesAndRefusesAChangedOne()
+	{
+		OConfig conf = Conf();
+		conf.VerifDossiers();
+		OTraitement tt = new OTraitement();
+		conf.VerifSig(tt.CalcCtlVersion(conf));
+		byte[] original = File.ReadAllBytes(Dir + "/magic.dll");
+		try
+		{
+			File.AppendAllText(Dir + "/magic.dll", "x");
+			Assert.Throws<OException>(delegate { conf.VerifSig(tt.CalcCtlVersion(conf)); });
+		}
+		finally { File.WriteAllBytes(Dir + "/magic.dll", original); }
+	}
+
+	[Test]
+	public void ChoosingTheFileSavesItsFiness()
+	{
+		using (Form pp = new moduleRSF.ClassPp())
+		{
+			Call(pp, "RechParamFiness", GoodInvoice("920000002"));
+			Assert.AreEqual("920000002", new IniFile(Conf().sFicIni).IniReadValue("Param", "Finess"));
+			StringAssert.Contains("[920000002]", pp.Text);
+			File.WriteAllText(Path.GetTempPath() + "short.rsf", "H\r\n");
+			Assert.Throws<OException>(delegate { Call(pp, "RechParamFiness", Path.GetTempPath() + "short.rsf"); });
+		}
+	}
+
+	[Test]
+	public void PeriodDialogOffersTheYearsAndPeriodsAndSavesTheChoice()
+	{
+		OGestionInterface gst = new OGestionInterface();
+		gst.OConfCurr = Conf();
+		using (frPeriode per = new frPeriode())
+		{
+			per.Owner = new Form();
+			per.OCnfCur = gst.OConfCurr;
+			per.OGstCur = gst;
+			Call(per, "frPeriode_Load", per, EventArgs.Empty);
+			ComboBox annee = (ComboBox)per.Controls["cbAnnee"], periode = (ComboBox)per.Controls["cbPeriode"];
+			Assert.AreEqual("2007", annee.Items[0]);
+			Assert.AreEqual((DateTime.Now.Year + 1).ToString(), annee.Items[annee.Items.Count - 1]);
+			Assert.AreEqual(5, periode.Items.Count);
+			annee.SelectedIndex = 1;
+			periode.SelectedIndex = 1;
+			Call(per, "btOK_Click", per, EventArgs.Empty);
+		}
+		Assert.AreEqual("6", gst.RenvoiVariableIni("Periode"));
+		Assert.AreEqual("2008", gst.RenvoiVariableIni("Annee"));
+		StringAssert.EndsWith("(T2)", gst.RenvoiVariableIni("PeriodeLib"));
+	}
+
+	[Test]
+	public void ProcessingRunPseudonymisesBacksUpAndExports()
+	{
+		OTraitement tt = Run(Conf(), GoodInvoice("750000001"), "750000001");
+		Assert.AreEqual(Dir + "\\export\\750000001.2008.3.rsfa.zip", tt.sFicExp);
+		using (ZipArchive zip = ZipFile.OpenRead(Dir + "/export/750000001.2008.3.rsfa.zip"))
+		{
+			Assert.IsNotNull(zip.GetEntry("750000001.2008.3.rsfa"));
+			string ano = new StreamReader(zip.GetEntry("750000001.2008.3.ano-ace").Open()).ReadToEnd();
+			StringAssert.DoesNotContain("1234567890123", ano);
+			Assert.AreEqual(3, ano.Trim().Split('\n').Length);
+		}
+		Assert.AreEqual(2, Directory.GetFiles(Dir + "/sauvegarde", "750000001.2008.3.*.zip").Length);
+		string log = File.ReadAllText(Dir + "/log/750000001.2008.3.rsf.log.txt");
+		StringAssert.Contains("ligne n°7 [LONGUEUR INCORRECTE] :Cshort record", log);
+		StringAssert.Contains("109 car trouvés, 110 car attendus", log);
+		StringAssert.DoesNotContain("TYPE INCONNU", File.ReadAllText(Dir + "/log/750000001.2008.3.fact.err.txt"));
+	}
+
+	[Test]
+	public void AFileOfOnlyBadRecordsIsRefused()
+	{
+		OTraitement tt = new OTraitement();
+		tt.OConf = Conf();
+		tt.sFicEnt = Invoice("bad.rsf", "Cshort", "Z".PadRight(70, 'x'), "C".PadRight(80, '0'));
+		OException e = Assert.Throws<OException>(delegate { tt.TraitFacture("750000001", "3", "2008"); });
+		StringAssert.StartsWith("CONTROLE PRELIMINAIRE: Tous les enregistrements", e.Message);
+	}
+
+	[Test]
+	public void ReportsExportAndBasketNeedAValidRun()
+	{
+		using (Form pp = new moduleRSF.ClassPp())
+		{
+			OTraitement tt = Run(Conf(), GoodInvoice("750000001"), "750000001");
+			Set(pp, "EtatTraitement", true);
+			Set(pp, "sFicExp", tt.sFicExp);
+			new IniFile(Conf().sFicIni).IniWriteValue("Param", "RepEpop", Dir + "/e-POP");
+			Call(pp, "btExpPan_Click", pp, EventArgs.Empty);
+			Assert.AreEqual(tt.sFicExp, new IniFile(Dir + "/e-POP/epop.ini").IniReadValue("export", "nomfic"));
+		}
+	}
+
+	[Test]
+	public void ClosingUnmountsTheVirtualDisk()
+	{
+		using (Form pp = new moduleRSF.ClassPp())
+		{
+			new VirtualFoin().MountDiskFoin();
+			Assert.AreNotEqual("", MapFolder.VolumeFunctions.DriveIsMappedTo("A:"));
+			Call(pp, "ClassPp_Closing", pp, new System.ComponentModel.CancelEventArgs());
+			Assert.AreEqual("", MapFolder.VolumeFunctions.DriveIsMappedTo("A:"));
+		}
+	}
+
+	[Test]
+	public void IniFileReadsBackWhatItWrites()
+	{
+		IniFile ini = new IniFile(Dir + "\\round.ini");
+		ini.IniWriteValue("S", "k", "v1");
+		ini.IniWriteValue("T", "k", "v2");
+		Assert.AreEqual("v1", ini.IniReadValue("S", "k"));
+		Assert.AreEqual("v2", ini.IniReadValue("T", "k"));
+		Assert.AreEqual("", ini.IniReadValue("S", "absent"));
+	}
+
+	[Test]
+	public void SignatureChangesWithAFile()
+	{
+		string f = Dir + "/sig.txt";
+		File.WriteAllText(f, "a");
+		string before = new UtilPOP.ControlIntegrite().CalculVersion(new string[] { f });
+		File.WriteAllText(f, "b");
+		Assert.AreNotEqual(before, new UtilPOP.ControlIntegrite().CalculVersion(new string[] { f }));
+	}
+}
