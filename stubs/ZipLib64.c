@@ -23,6 +23,7 @@ void ZipFolder(const char *folder, const char *zipfile, int volumeSize)
 	if (rel[0] != '/' && getcwd(zip, sizeof zip - 1)) strcat(zip, "/");
 	strncat(zip, rel, sizeof zip - strlen(zip) - 1);
 	snprintf(size, sizeof size, "%dk", volumeSize / 1024);
+	unlink(zip); /* zip cannot update a split archive: an existing one is replaced */
 	/* zip splits only when the archive is larger than the volume size. */
 	if ((pid = fork()) == 0) {
 		if (chdir(dir) != 0) _exit(1);

@@ -13,7 +13,8 @@ class EPop
 
 	static int Main()
 	{
-		string sDir = AppDomain.CurrentDomain.BaseDirectory;
+		// Started by a path with backslashes, the base directory stops at the last slash.
+		string sDir = Path.GetDirectoryName(typeof(EPop).Assembly.Location.Replace('\\', '/'));
 		StringBuilder sFichier = new StringBuilder(1024);
 		GetPrivateProfileString("export", "nomfic", "", sFichier, 1024, Path.Combine(sDir, "epop.ini"));
 		if (sFichier.Length == 0 || !File.Exists(sFichier.ToString()))

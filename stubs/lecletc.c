@@ -39,22 +39,23 @@ int leclc(const char *rep, const char *ficfacture, const char *ficfacttemp, cons
 	(void)ficfacttemp;
 	while (rc == 0 && fgets(line, sizeof line, fin)) {
 		size_t len = strcspn(line, "\r\n");
-		int expected = record_length(line[0]);
+		char *rec = line;
+		int expected;
 		line[len] = 0;
 		n++;
-		if (n == 1 && strncmp(line, "\xEF\xBB\xBF", 3) == 0) { /* byte order mark of the work file */
-			memmove(line, line + 3, len - 2);
+		if (n == 1 && strncmp(rec, "\xEF\xBB\xBF", 3) == 0) { /* byte order mark of the work file */
+			rec += 3;
 			len -= 3;
-			expected = record_length(line[0]);
 		}
+		expected = record_length(rec[0]);
 		if (len == 0) continue;
 		if (len == 59 || (expected && (int)len == expected))
-			fprintf(fout, "%s%s\n", letter, line);
+			fprintf(fout, "%s%s\n", letter, rec);
 		else if (!expected)
-			fprintf(ferr, "enregistrement %d [TYPE INCONNU] : %s\n", n, line);
+			fprintf(ferr, "enregistrement %d [TYPE INCONNU] : %s\n", n, rec);
 		else
 			fprintf(ferr, "enregistrement %d [LONGUEUR INCORRECTE : %d car. trouves, %d attendus] : %s\n",
-				n, (int)len, expected, line);
+				n, (int)len, expected, rec);
 	}
 	if (fin) fclose(fin);
 	if (fout) fclose(fout);

@@ -150,7 +150,7 @@ public class Tests
 	}
 
 	[Test]
-	public void ReportsExportAndBasketNeedAValidRun()
+	public void BasketWritesTheExportToEpopIni()
 	{
 		using (Form pp = new moduleRSF.ClassPp())
 		{
