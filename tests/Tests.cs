@@ -86,6 +86,9 @@ public class Tests
 	[Test]
 	public void ChoosingTheFileSavesItsFiness()
 	{
+		IniFile ini = new IniFile(Conf().sFicIni);
+		ini.IniWriteValue("Param", "PeriodeLib", "du 1er Avril au 30 Juin (T2)");
+		ini.IniWriteValue("Param", "Annee", "2008");
 		using (Form pp = new moduleRSF.ClassPp())
 		{
 			Call(pp, "RechParamFiness", GoodInvoice("920000002"));
@@ -145,6 +148,7 @@ public class Tests
 		OTraitement tt = new OTraitement();
 		tt.OConf = Conf();
 		tt.sFicEnt = Invoice("bad.rsf", "Cshort", "Z".PadRight(70, 'x'), "C".PadRight(80, '0'));
+		tt.OConf.RefreshDossiers();
 		OException e = Assert.Throws<OException>(delegate { tt.TraitFacture("750000001", "3", "2008"); });
 		StringAssert.StartsWith("CONTROLE PRELIMINAIRE: Tous les enregistrements", e.Message);
 	}
