@@ -58,7 +58,7 @@ test: all
 	$(MAKE) -C tests
 
 run: all
-	cd $(BIN) && MONO_IOMAP=all xvfb-run -a mono preface.exe
+	cd $(BIN) && LC_ALL=fr_FR.ISO-8859-1 MONO_IOMAP=all xvfb-run -a mono preface.exe
 
 clean:
 	rm -rf $(BIN) obj

@@ -130,13 +130,13 @@ public class Tests
 		Assert.AreEqual(Dir + "\\export\\750000001.2008.3.rsfa.zip", tt.sFicExp);
 		using (ZipArchive zip = ZipFile.OpenRead(Dir + "/export/750000001.2008.3.rsfa.zip"))
 		{
-			Assert.IsNotNull(zip.GetEntry("750000001.2008.3.rsfa"));
+			StringAssert.StartsWith("H", new StreamReader(zip.GetEntry("750000001.2008.3.rsfa").Open()).ReadToEnd());
 			string ano = new StreamReader(zip.GetEntry("750000001.2008.3.ano-ace").Open()).ReadToEnd();
 			StringAssert.DoesNotContain("1234567890123", ano);
 			Assert.AreEqual(3, ano.Trim().Split('\n').Length);
 		}
 		Assert.AreEqual(2, Directory.GetFiles(Dir + "/sauvegarde", "750000001.2008.3.*.zip").Length);
-		string log = File.ReadAllText(Dir + "/log/750000001.2008.3.rsf.log.txt");
+		string log = File.ReadAllText(Dir + "/log/750000001.2008.3.rsf.log.txt", System.Text.Encoding.Default);
 		StringAssert.Contains("ligne n°7 [LONGUEUR INCORRECTE] :Cshort record", log);
 		StringAssert.Contains("109 car trouvés, 110 car attendus", log);
 		StringAssert.DoesNotContain("TYPE INCONNU", File.ReadAllText(Dir + "/log/750000001.2008.3.fact.err.txt"));

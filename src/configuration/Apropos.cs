@@ -303,19 +303,19 @@ namespace configuration
 			// The link is marked visited, then its data is opened with the shell's default handler
 			// (browser for a URL, mail client for mailto:).
 			lkSite.Links[lkSite.Links.IndexOf(e.Link)].Visited = true;
-			System.Diagnostics.Process.Start(e.Link.LinkData.ToString());
+			OConfig.Ouvre(e.Link.LinkData.ToString());
 		}
 
 		private void lkSupport_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
 		{
 			lkSupport.Links[lkSupport.Links.IndexOf(e.Link)].Visited = true;
-			System.Diagnostics.Process.Start(e.Link.LinkData.ToString());
+			OConfig.Ouvre(e.Link.LinkData.ToString());
 		}
 
 		private void lkDemo_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
 		{
 			lkDemo.Links[lkDemo.Links.IndexOf(e.Link)].Visited = true;
-			System.Diagnostics.Process.Start(e.Link.LinkData.ToString());
+			OConfig.Ouvre(e.Link.LinkData.ToString());
 		}
 		/// <summary>
 		/// OConf must already be set. A link failure shows a warning and closes the dialog, leaving

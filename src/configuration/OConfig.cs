@@ -303,6 +303,17 @@ namespace configuration
             if (elt == null || elt.GetAttribute("signature") != sSignature)
                 throw new commun.OException("INSTALLATION ALTEREE: la signature de l'application ne correspond pas à celle de l'installation");
         }
+        /// <summary>
+        /// Opens a document or a link with the desktop's program for it. Mono's shell execute
+        /// on Linux does not hand either on, so there xdg-open is asked.
+        /// </summary>
+        public static void Ouvre(string sFic)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+                System.Diagnostics.Process.Start("xdg-open", "\"" + sFic.Replace('\\', '/') + "\"");
+            else
+                System.Diagnostics.Process.Start(sFic);
+        }
         #endregion Les méthodes
         /// <summary>
         /// Only clears the path fields; it holds no file or reader open between calls.

@@ -623,7 +623,7 @@ namespace moduleRSF
 		{			
 			if(System.IO.File.Exists(sLogPreTt))
 			{
-				System.Diagnostics.Process.Start(sLogPreTt);
+				OConfig.Ouvre(sLogPreTt);
 			}
 			else
 			{
@@ -639,7 +639,7 @@ namespace moduleRSF
 
 			if(System.IO.File.Exists(sLogFact))
 			{
-				System.Diagnostics.Process.Start(sLogFact);
+				OConfig.Ouvre(sLogFact);
 			}
 			else
 			{
@@ -656,7 +656,7 @@ namespace moduleRSF
 			{
 				if(System.IO.File.Exists(OConfCurr.sFicDoc))
 				{
-					System.Diagnostics.Process.Start(OConfCurr.sFicDoc);
+					OConfig.Ouvre(OConfCurr.sFicDoc);
 				}
 			}
 			catch (System.Exception exc)
