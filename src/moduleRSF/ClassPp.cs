@@ -727,10 +727,11 @@ namespace moduleRSF
 
 		private void btQuit_Click(object sender, System.EventArgs e)
 		{
-			// Disposes the configuration before the application exits.
+			// Disposes the configuration; the form is disposed after Application.Exit, which
+			// raises Closing (under Mono a form already disposed gets no Closing).
 			OConfCurr.Dispose();
-			Dispose(false);
 			Application.Exit();		
+			Dispose(false);
 		}
 
 		/// <summary>
