@@ -1,6 +1,7 @@
 // The project's tests: one per job of the main window, through the program's own classes as
 // ClassPp joins them, then the rules those jobs rest on. They run in a copy of bin/ (tests/run).
 using System;
+using System.Collections;
 using System.IO;
 using System.IO.Compression;
 using System.Reflection;
@@ -34,6 +35,40 @@ public class Tests
 	static void Set(object o, string field, object value)
 	{
 		o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
+	}
+
+	static object Get(object o, string field)
+	{
+		return o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+	}
+
+	// Calls a handler of the main window that opens modal windows: each message box is closed and
+	// its text returned, any other modal window is handed to answer.
+	static string Modal(Form pp, string handler, Action<Form> answer)
+	{
+		string said = "";
+		ArrayList answered = new ArrayList();
+		Timer timer = new Timer();
+		timer.Interval = 100;
+		timer.Tick += delegate
+		{
+			foreach (Form f in new ArrayList(Application.OpenForms))
+				if (f.GetType().Name == "MessageBoxForm" && !answered.Contains(f))
+				{
+					answered.Add(f);
+					said += Get(f, "msgbox_text") + "\n";
+					f.Close();
+				}
+				else if (f.Modal && !answered.Contains(f))
+				{
+					answered.Add(f);
+					answer(f);
+				}
+		};
+		timer.Start();
+		try { Call(pp, handler, pp, EventArgs.Empty); }
+		finally { timer.Dispose(); }
+		return said;
 	}
 
 	// A header, two A records with their B, C and M records, and two faulty lines.
@@ -113,33 +148,48 @@ public class Tests
 			ComboBox annee = (ComboBox)per.Controls["cbAnnee"], periode = (ComboBox)per.Controls["cbPeriode"];
 			Assert.AreEqual("2007", annee.Items[0]);
 			Assert.AreEqual((DateTime.Now.Year + 1).ToString(), annee.Items[annee.Items.Count - 1]);
-			Assert.AreEqual(5, periode.Items.Count);
+			Assert.AreEqual(13, periode.Items.Count);
 			annee.SelectedIndex = 1;
-			periode.SelectedIndex = 1;
+			periode.SelectedIndex = 5;
 			Call(per, "btOK_Click", per, EventArgs.Empty);
 		}
 		Assert.AreEqual("6", gst.RenvoiVariableIni("Periode"));
 		Assert.AreEqual("2008", gst.RenvoiVariableIni("Annee"));
-		StringAssert.EndsWith("(T2)", gst.RenvoiVariableIni("PeriodeLib"));
+		StringAssert.EndsWith("(M6)", gst.RenvoiVariableIni("PeriodeLib"));
+	}
+
+	[Test]
+	public void PeriodDialogRefusesTheFirstMonthsOf2007()
+	{
+		using (Form pp = new moduleRSF.ClassPp())
+		{
+			string said = Modal(pp, "mniPerTt_Click", delegate(Form per)
+			{
+				((ComboBox)per.Controls["cbAnnee"]).SelectedIndex = 0;
+				((ComboBox)per.Controls["cbPeriode"]).SelectedIndex = 1;
+				((Button)per.Controls["btOK"]).PerformClick();
+			});
+			StringAssert.Contains("Le traitement ne peut se faire pour cette période", said);
+		}
 	}
 
 	[Test]
 	public void ProcessingRunPseudonymisesBacksUpAndExports()
 	{
-		OTraitement tt = Run(Conf(), GoodInvoice("750000001"), "750000001");
-		Assert.AreEqual(Dir + "\\export\\750000001.2008.3.rsfa.zip", tt.sFicExp);
-		using (ZipArchive zip = ZipFile.OpenRead(Dir + "/export/750000001.2008.3.rsfa.zip"))
+		OTraitement tt = Run(Conf(), GoodInvoice("750000003"), "750000003");
+		Assert.AreEqual(Dir + "\\export\\750000003.2008.3.rsfa.zip", tt.sFicExp);
+		using (ZipArchive zip = ZipFile.OpenRead(Dir + "/export/750000003.2008.3.rsfa.zip"))
 		{
-			StringAssert.StartsWith("H", new StreamReader(zip.GetEntry("750000001.2008.3.rsfa").Open()).ReadToEnd());
-			string ano = new StreamReader(zip.GetEntry("750000001.2008.3.ano-ace").Open()).ReadToEnd();
+			StringAssert.StartsWith("H", new StreamReader(zip.GetEntry("750000003.2008.3.rsfa").Open()).ReadToEnd());
+			string ano = new StreamReader(zip.GetEntry("750000003.2008.3.ano-ace").Open()).ReadToEnd();
 			StringAssert.DoesNotContain("1234567890123", ano);
 			Assert.AreEqual(3, ano.Trim().Split('\n').Length);
 		}
-		Assert.AreEqual(2, Directory.GetFiles(Dir + "/sauvegarde", "750000001.2008.3.*.zip").Length);
-		string log = File.ReadAllText(Dir + "/log/750000001.2008.3.rsf.log.txt", System.Text.Encoding.Default);
+		Assert.AreEqual(2, Directory.GetFiles(Dir + "/sauvegarde", "750000003.2008.3.*.zip").Length);
+		string log = File.ReadAllText(Dir + "/log/750000003.2008.3.rsf.log.txt", System.Text.Encoding.Default);
 		StringAssert.Contains("ligne n°7 [LONGUEUR INCORRECTE] :Cshort record", log);
 		StringAssert.Contains("109 car trouvés, 110 car attendus", log);
-		StringAssert.DoesNotContain("TYPE INCONNU", File.ReadAllText(Dir + "/log/750000001.2008.3.fact.err.txt"));
+		StringAssert.DoesNotContain("TYPE INCONNU", File.ReadAllText(Dir + "/log/750000003.2008.3.fact.err.txt"));
 	}
 
 	[Test]
@@ -151,6 +201,55 @@ public class Tests
 		tt.OConf.RefreshDossiers();
 		OException e = Assert.Throws<OException>(delegate { tt.TraitFacture("750000001", "3", "2008"); });
 		StringAssert.StartsWith("CONTROLE PRELIMINAIRE: Tous les enregistrements", e.Message);
+	}
+
+	[Test]
+	public void ReportsOpenTheLogsOfTheLastRun()
+	{
+		// xdg-open, which OConfig.Ouvre calls, is replaced by a script that notes what it opens.
+		string opened = Dir + "/opened.txt";
+		Directory.CreateDirectory(Dir + "/path");
+		File.WriteAllText(Dir + "/path/xdg-open", "#!/bin/sh\necho \"$1\" >> " + opened + "\n");
+		System.Diagnostics.Process.Start("chmod", "+x " + Dir + "/path/xdg-open").WaitForExit();
+		Environment.SetEnvironmentVariable("PATH", Dir + "/path:" + Environment.GetEnvironmentVariable("PATH"));
+		File.Delete(opened);
+		IniFile ini = new IniFile(Conf().sFicIni);
+		ini.IniWriteValue("Param", "PeriodeLib", "du 1er Janvier au 31 Mars (T1)");
+		ini.IniWriteValue("Param", "Periode", "3");
+		ini.IniWriteValue("Param", "Annee", "2008");
+		using (Form pp = new moduleRSF.ClassPp())
+		{
+			StringAssert.Contains("n'a pas été généré", Modal(pp, "mniLogTtPrel_Click", null));
+			((TextBox)Get(pp, "ztPathRsf")).Text = GoodInvoice("750000005");
+			Call(pp, "RechParamFiness", ((TextBox)Get(pp, "ztPathRsf")).Text);
+			Call(pp, "Initialise");
+			StringAssert.Contains("Traitement terminé", Modal(pp, "btLanc_Click", null));
+		}
+		for (int i = 0; i < 50 && (!File.Exists(opened) || File.ReadAllLines(opened).Length < 2); i++)
+			System.Threading.Thread.Sleep(100);
+		string logs = File.ReadAllText(opened);
+		StringAssert.Contains("/log/750000005.2008.3.fact.err.txt", logs);
+		StringAssert.Contains("/log/750000005.2008.3.rsf.log.txt", logs);
+	}
+
+	[Test]
+	public void ExportCopiesTheFileButNotIntoTheInstallationFolder()
+	{
+		using (Form pp = new moduleRSF.ClassPp())
+		{
+			OTraitement tt = Run(Conf(), GoodInvoice("750000004"), "750000004");
+			Set(pp, "EtatTraitement", true);
+			Set(pp, "sFicExp", tt.sFicExp);
+			FolderBrowserDialog folder = (FolderBrowserDialog)Get(pp, "fbdSvExp");
+			Action<Form> ok = delegate(Form f) { f.DialogResult = DialogResult.OK; };
+			folder.SelectedPath = Dir + "/export";
+			StringAssert.Contains("ne peut s'enregistrer dans le dossier d'installation", Modal(pp, "btExp_Click", ok));
+			string copy = Path.GetTempPath() + "750000004.2008.3.rsfa.zip";
+			File.Delete(copy);
+			folder.SelectedPath = Path.GetTempPath().TrimEnd('/');
+			StringAssert.Contains("L'export a réussi", Modal(pp, "btExp_Click", ok));
+			Assert.IsTrue(File.Exists(copy));
+		}
 	}
 
 	[Test]
