@@ -46,6 +46,11 @@ public class Tests
 	// its text returned, any other modal window is handed to answer.
 	static string Modal(Form pp, string handler, Action<Form> answer)
 	{
+		return Modal(delegate { Call(pp, handler, pp, EventArgs.Empty); }, answer);
+	}
+
+	static string Modal(Action run, Action<Form> answer)
+	{
 		string said = "";
 		ArrayList answered = new ArrayList();
 		Timer timer = new Timer();
@@ -66,7 +71,7 @@ public class Tests
 				}
 		};
 		timer.Start();
-		try { Call(pp, handler, pp, EventArgs.Empty); }
+		try { run(); }
 		finally { timer.Dispose(); }
 		return said;
 	}
@@ -86,6 +91,11 @@ public class Tests
 		return Invoice(finess + ".rsf", "H".PadRight(59), A(finess, "1234567890123"), ("B" + finess).PadRight(110, '0'),
 			("C" + finess).PadRight(110, '0'), A(finess, "2345678901234"), ("M" + finess).PadRight(104, '0'),
 			"Cshort record", ("C" + finess).PadRight(109, '0'));
+	}
+
+	static string[] Lines(ZipArchive zip, string name)
+	{
+		return new StreamReader(zip.GetEntry(name).Open()).ReadToEnd().TrimEnd().Replace("\r", "").Split('\n');
 	}
 
 	static OTraitement Run(OConfig conf, string file, string finess)
@@ -190,6 +200,53 @@ public class Tests
 		StringAssert.Contains("ligne n°7 [LONGUEUR INCORRECTE] :Cshort record", log);
 		StringAssert.Contains("109 car trouvés, 110 car attendus", log);
 		StringAssert.DoesNotContain("TYPE INCONNU", File.ReadAllText(Dir + "/log/750000003.2008.3.fact.err.txt"));
+	}
+
+	[Test]
+	public void PseudonymDependsOnTheKeyAloneAndAllLinesShareOnePrefix()
+	{
+		string a = A("750000006", "1234567890123");
+		Run(Conf(), Invoice("750000006.rsf", "H".PadRight(59), a, a.Substring(0, 135) + "y", A("750000006", "2345678901234")), "750000006");
+		using (ZipArchive zip = ZipFile.OpenRead(Dir + "/export/750000006.2008.3.rsfa.zip"))
+		{
+			string[] rsfa = Lines(zip, "750000006.2008.3.rsfa"), ano = Lines(zip, "750000006.2008.3.ano-ace");
+			Assert.AreEqual(4, ano.Length);
+			Assert.AreEqual(ano[1].Substring(9, 21), ano[2].Substring(9, 21));
+			Assert.AreNotEqual(ano[1].Substring(9, 21), ano[3].Substring(9, 21));
+			foreach (string line in ano)
+				StringAssert.StartsWith(rsfa[rsfa.Length - 1].Substring(19, 9), line);
+		}
+	}
+
+	[Test]
+	public void ColourAndVersionComeFromTheSysFilesOrStayDefault()
+	{
+		OConfig conf = Conf();
+		Assert.AreEqual(System.Drawing.Color.FromArgb(236, 233, 216), conf.RecupBackGrdCfg());
+		Assert.AreEqual("preface 4.0", conf.RenvoiVersionLogiciel());
+		string xml = Dir + "/sys/preface.xml", cfg = Dir + "/sys/preface.cfg";
+		string xmlText = File.ReadAllText(xml), cfgText = File.ReadAllText(cfg);
+		try
+		{
+			File.WriteAllText(xml, "<preface><background>300;0;0</background></preface>");
+			File.WriteAllText(cfg, "<preface version=");
+			System.Drawing.Color colour = System.Drawing.Color.Empty;
+			string version = null;
+			string said = Modal(delegate { colour = conf.RecupBackGrdCfg(); version = conf.RenvoiVersionLogiciel(); }, null);
+			StringAssert.Contains("Initialisation des couleurs interrompue", said);
+			StringAssert.Contains("Version de l'application indisponible", said);
+			Assert.AreEqual(System.Drawing.SystemColors.Control.ToArgb(), colour.ToArgb());
+			Assert.AreEqual("preface ", version);
+			File.Delete(xml);
+			File.Delete(cfg);
+			Assert.AreEqual(System.Drawing.SystemColors.Control.ToArgb(), conf.RecupBackGrdCfg().ToArgb());
+			Assert.AreEqual("preface ", conf.RenvoiVersionLogiciel());
+		}
+		finally
+		{
+			File.WriteAllText(xml, xmlText);
+			File.WriteAllText(cfg, cfgText);
+		}
 	}
 
 	[Test]
