@@ -58,16 +58,16 @@ public class Tests
 		timer.Tick += delegate
 		{
 			foreach (Form f in new ArrayList(Application.OpenForms))
-				if (f.GetType().Name == "MessageBoxForm" && !answered.Contains(f))
+				if (f.Modal && !answered.Contains(f))
 				{
 					answered.Add(f);
-					said += Get(f, "msgbox_text") + "\n";
-					f.Close();
-				}
-				else if (f.Modal && !answered.Contains(f))
-				{
-					answered.Add(f);
-					answer(f);
+					if (f.GetType().Name == "MessageBoxForm")
+					{
+						said += Get(f, "msgbox_text") + "\n";
+						f.Close();
+					}
+					else
+						answer(f);
 				}
 		};
 		timer.Start();
@@ -96,6 +96,15 @@ public class Tests
 	static string[] Lines(ZipArchive zip, string name)
 	{
 		return new StreamReader(zip.GetEntry(name).Open()).ReadToEnd().TrimEnd().Replace("\r", "").Split('\n');
+	}
+
+	// The main window after a successful launch on a good invoice of this FINESS.
+	static Form AfterRun(string finess)
+	{
+		Form pp = new moduleRSF.ClassPp();
+		Set(pp, "EtatTraitement", true);
+		Set(pp, "sFicExp", Run(Conf(), GoodInvoice(finess), finess).sFicExp);
+		return pp;
 	}
 
 	static OTraitement Run(OConfig conf, string file, string finess)
@@ -190,10 +199,10 @@ public class Tests
 		Assert.AreEqual(Dir + "\\export\\750000003.2008.3.rsfa.zip", tt.sFicExp);
 		using (ZipArchive zip = ZipFile.OpenRead(Dir + "/export/750000003.2008.3.rsfa.zip"))
 		{
-			StringAssert.StartsWith("H", new StreamReader(zip.GetEntry("750000003.2008.3.rsfa").Open()).ReadToEnd());
-			string ano = new StreamReader(zip.GetEntry("750000003.2008.3.ano-ace").Open()).ReadToEnd();
-			StringAssert.DoesNotContain("1234567890123", ano);
-			Assert.AreEqual(3, ano.Trim().Split('\n').Length);
+			StringAssert.StartsWith("H", Lines(zip, "750000003.2008.3.rsfa")[0]);
+			string[] ano = Lines(zip, "750000003.2008.3.ano-ace");
+			StringAssert.DoesNotContain("1234567890123", string.Join("\n", ano));
+			Assert.AreEqual(3, ano.Length);
 		}
 		Assert.AreEqual(2, Directory.GetFiles(Dir + "/sauvegarde", "750000003.2008.3.*.zip").Length);
 		string log = File.ReadAllText(Dir + "/log/750000003.2008.3.rsf.log.txt", System.Text.Encoding.Default);
@@ -277,8 +286,9 @@ public class Tests
 		using (Form pp = new moduleRSF.ClassPp())
 		{
 			StringAssert.Contains("n'a pas été généré", Modal(pp, "mniLogTtPrel_Click", null));
-			((TextBox)Get(pp, "ztPathRsf")).Text = GoodInvoice("750000005");
-			Call(pp, "RechParamFiness", ((TextBox)Get(pp, "ztPathRsf")).Text);
+			TextBox path = (TextBox)Get(pp, "ztPathRsf");
+			path.Text = GoodInvoice("750000005");
+			Call(pp, "RechParamFiness", path.Text);
 			Call(pp, "Initialise");
 			StringAssert.Contains("Traitement terminé", Modal(pp, "btLanc_Click", null));
 		}
@@ -292,11 +302,8 @@ public class Tests
 	[Test]
 	public void ExportCopiesTheFileButNotIntoTheInstallationFolder()
 	{
-		using (Form pp = new moduleRSF.ClassPp())
+		using (Form pp = AfterRun("750000004"))
 		{
-			OTraitement tt = Run(Conf(), GoodInvoice("750000004"), "750000004");
-			Set(pp, "EtatTraitement", true);
-			Set(pp, "sFicExp", tt.sFicExp);
 			FolderBrowserDialog folder = (FolderBrowserDialog)Get(pp, "fbdSvExp");
 			Action<Form> ok = delegate(Form f) { f.DialogResult = DialogResult.OK; };
 			folder.SelectedPath = Dir + "/export";
@@ -312,14 +319,11 @@ public class Tests
 	[Test]
 	public void BasketWritesTheExportToEpopIni()
 	{
-		using (Form pp = new moduleRSF.ClassPp())
+		using (Form pp = AfterRun("750000001"))
 		{
-			OTraitement tt = Run(Conf(), GoodInvoice("750000001"), "750000001");
-			Set(pp, "EtatTraitement", true);
-			Set(pp, "sFicExp", tt.sFicExp);
 			new IniFile(Conf().sFicIni).IniWriteValue("Param", "RepEpop", Dir + "/e-POP");
 			Call(pp, "btExpPan_Click", pp, EventArgs.Empty);
-			Assert.AreEqual(tt.sFicExp, new IniFile(Dir + "/e-POP/epop.ini").IniReadValue("export", "nomfic"));
+			Assert.AreEqual(Get(pp, "sFicExp"), new IniFile(Dir + "/e-POP/epop.ini").IniReadValue("export", "nomfic"));
 		}
 	}
 
