@@ -90,7 +90,7 @@ public class Tests
 	{
 		return Invoice(finess + ".rsf", "H".PadRight(59), A(finess, "1234567890123"), ("B" + finess).PadRight(110, '0'),
 			("C" + finess).PadRight(110, '0'), A(finess, "2345678901234"), ("M" + finess).PadRight(104, '0'),
-			"Cshort record", ("C" + finess).PadRight(109, '0'));
+			"Cshort record", ("C" + finess + "{x}").PadRight(109, '0'));
 	}
 
 	static string[] Lines(ZipArchive zip, string name)
@@ -171,10 +171,16 @@ public class Tests
 			annee.SelectedIndex = 1;
 			periode.SelectedIndex = 5;
 			Call(per, "btOK_Click", per, EventArgs.Empty);
+			Assert.AreEqual("6", gst.RenvoiVariableIni("Periode"));
+			Assert.AreEqual("2008", gst.RenvoiVariableIni("Annee"));
+			StringAssert.EndsWith("(M6)", gst.RenvoiVariableIni("PeriodeLib"));
+			// With nothing chosen, the first period, whose label is saved, and not the test period.
+			periode.SelectedIndex = -1;
+			periode.Text = "";
+			Call(per, "btOK_Click", per, EventArgs.Empty);
+			Assert.AreEqual("1", gst.RenvoiVariableIni("Periode"));
+			StringAssert.EndsWith("(M1)", gst.RenvoiVariableIni("PeriodeLib"));
 		}
-		Assert.AreEqual("6", gst.RenvoiVariableIni("Periode"));
-		Assert.AreEqual("2008", gst.RenvoiVariableIni("Annee"));
-		StringAssert.EndsWith("(M6)", gst.RenvoiVariableIni("PeriodeLib"));
 	}
 
 	[Test]
@@ -207,7 +213,7 @@ public class Tests
 		Assert.AreEqual(2, Directory.GetFiles(Dir + "/sauvegarde", "750000003.2008.3.*.zip").Length);
 		string log = File.ReadAllText(Dir + "/log/750000003.2008.3.rsf.log.txt", System.Text.Encoding.Default);
 		StringAssert.Contains("ligne n°7 [LONGUEUR INCORRECTE] :Cshort record", log);
-		StringAssert.Contains("109 car trouvés, 110 car attendus", log);
+		StringAssert.Contains("109 car trouvés, 110 car attendus] :C750000003{x}", log);
 		StringAssert.DoesNotContain("TYPE INCONNU", File.ReadAllText(Dir + "/log/750000003.2008.3.fact.err.txt"));
 	}
 
@@ -302,6 +308,8 @@ public class Tests
 	[Test]
 	public void ExportCopiesTheFileButNotIntoTheInstallationFolder()
 	{
+		using (Form pp = new moduleRSF.ClassPp())
+			StringAssert.Contains("il n'a pas été effectué de traitement valide", Modal(pp, "btExp_Click", null));
 		using (Form pp = AfterRun("750000004"))
 		{
 			FolderBrowserDialog folder = (FolderBrowserDialog)Get(pp, "fbdSvExp");
@@ -351,12 +359,34 @@ public class Tests
 	}
 
 	[Test]
-	public void SignatureChangesWithAFile()
+	public void SignatureChangesWithAFileReadsALockedOneAndNoManifestForAMissingOne()
 	{
+		UtilPOP.ControlIntegrite ctl = new UtilPOP.ControlIntegrite();
 		string f = Dir + "/sig.txt";
 		File.WriteAllText(f, "a");
-		string before = new UtilPOP.ControlIntegrite().CalculVersion(new string[] { f });
+		string before = ctl.CalculVersion(new string[] { f });
 		File.WriteAllText(f, "b");
-		Assert.AreNotEqual(before, new UtilPOP.ControlIntegrite().CalculVersion(new string[] { f }));
+		Assert.AreNotEqual(before, ctl.CalculVersion(new string[] { f }));
+		using (new FileStream(f, FileMode.Open, FileAccess.Read, FileShare.Read))
+			Assert.AreEqual(ctl.CalculHashFile(f).Length, ctl.CalculHashFiles(new string[] { f }).Length);
+		Assert.IsFalse(ctl.GenereManifesteMulti(new string[] { Dir + "/absent.txt" }, Dir + "/sig.mnf"));
+	}
+
+	[Test]
+	public void BackupNamesDoNotDependOnTheCultureAndAFailedSignatureLeavesNoCopies()
+	{
+		OConfig conf = Conf();
+		conf.RefreshDossiers();
+		sauvegarde.OSauvegarde sauv = new sauvegarde.OSauvegarde();
+		sauv.OConfCurr = conf;
+		System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+		try
+		{
+			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+			sauv.MajParam("750000007.2008.3");
+		}
+		finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+		Assert.Throws<OException>(delegate { sauv.CreaFicSignDatim(new string[] { Dir + "/absent.zip" }, new string[0]); });
+		Assert.IsFalse(Directory.Exists(conf.sDirWks.Replace('\\', '/') + "/temp2"));
 	}
 }

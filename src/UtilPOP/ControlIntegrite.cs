@@ -36,7 +36,7 @@ namespace UtilPOP
 				FileStream fsOut = new FileStream(tmpFic.BasePath + "~ctlint.tmp", FileMode.Create);
 				for(int i = 0; i < sFilesPath.Length; i++)
 				{
-					FileStream fsSrc = new FileStream(sFilesPath[i], FileMode.Open);
+					FileStream fsSrc = new FileStream(sFilesPath[i], FileMode.Open, FileAccess.Read);
 					byte[] aTable = new byte[fsSrc.Length];
 					fsSrc.Read(aTable, 0, Convert.ToInt32(fsSrc.Length));
 					fsOut.Write(aTable, 0, Convert.ToInt32(fsSrc.Length));
@@ -137,13 +137,20 @@ namespace UtilPOP
 			TempFileCollection tmpFic = new TempFileCollection();
 			tmpFic.AddFile(tmpFic.BasePath + "~signver.tmp", false);
 			StreamWriter swTempFic = new StreamWriter(tmpFic.BasePath + "~signver.tmp", false, Encoding.UTF8);
-			for(int i = 0; i < saLstFic.Length; i++)
+			try
 			{
-				swTempFic.WriteLine(CalculHashFile(saLstFic[i]));
+				for(int i = 0; i < saLstFic.Length; i++)
+				{
+					swTempFic.WriteLine(CalculHashFile(saLstFic[i]));
+				}
+				swTempFic.Close();
+				sCtlSign = CalculHashFile(tmpFic.BasePath + "~signver.tmp");
 			}
-			swTempFic.Close();
-			sCtlSign = CalculHashFile(tmpFic.BasePath + "~signver.tmp");
-			tmpFic.Delete();
+			finally
+			{
+				swTempFic.Close();
+				tmpFic.Delete();
+			}
 			return sCtlSign;
 		}
 
@@ -166,6 +173,7 @@ namespace UtilPOP
 			try
 			{
 				string sMD5 = CalculHashFiles(sFilePath);
+				if(sMD5 == "") {return false;}
 				StreamWriter sw;
 				sw = new StreamWriter(sFileManifestePath);
 				sw.WriteLine(sMD5);

@@ -19,10 +19,10 @@ namespace UtilPOP
 			{
 				OZip.AddFilesToProcess(sFilesPath[i]);
 			}
-			// On failure the control is returned without Dispose.
 			XceedZipLib.xcdError retour = OZip.Zip();
 			if(retour != XceedZipLib.xcdError.xcdSuccess)
 			{
+				OZip.Dispose();
 				return false;
 			}
 			OZip.Dispose();
@@ -47,6 +47,7 @@ namespace UtilPOP
 			XceedZipLib.xcdError retour = OZip.Zip();
 			if(retour != XceedZipLib.xcdError.xcdSuccess)
 			{
+				OZip.Dispose();
 				return false;
 			}
 			OZip.Dispose();
@@ -92,7 +93,8 @@ namespace UtilPOP
 		}
 
 		/// <summary>
-		/// Only a SecurityException returns false; other IO errors propagate.
+		/// A missing drive or path, or a SecurityException, returns false; other IO errors
+		/// propagate.
 		/// </summary>
 		public bool CreateFolder(string sFolderPath)
 		{
@@ -102,6 +104,7 @@ namespace UtilPOP
 			}
 			catch(System.IO.DirectoryNotFoundException)
 			{
+				return false;
 			}
 			catch(System.Security.SecurityException)
 			{

@@ -294,7 +294,7 @@ namespace configuration
 				throw new commun.OException(
 					"Initialisation des liens :" + Environment.NewLine +
 					OErr.Message, 
-					OErr.InnerException);
+					OErr);
 			}
 		}
 
@@ -303,7 +303,8 @@ namespace configuration
 			// The link is marked visited, then its data is opened with the shell's default handler
 			// (browser for a URL, mail client for mailto:).
 			lkSite.Links[lkSite.Links.IndexOf(e.Link)].Visited = true;
-			OConfig.Ouvre(e.Link.LinkData.ToString());
+			// A link whose address setting is missing carries no data and opens nothing.
+			if (e.Link.LinkData != null) OConfig.Ouvre(e.Link.LinkData.ToString());
 		}
 
 		private void lkSupport_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
@@ -315,7 +316,7 @@ namespace configuration
 		private void lkDemo_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
 		{
 			lkDemo.Links[lkDemo.Links.IndexOf(e.Link)].Visited = true;
-			OConfig.Ouvre(e.Link.LinkData.ToString());
+			if (e.Link.LinkData != null) OConfig.Ouvre(e.Link.LinkData.ToString());
 		}
 		/// <summary>
 		/// OConf must already be set. A link failure shows a warning and closes the dialog, leaving

@@ -104,7 +104,9 @@ namespace configuration
 		/// <returns>Nombre de mois dans la période</returns>
 		private string RecupPer()
 		{
-			return RecupVariableSetting("periode");
+			// Anything but 3 or 6 months, a missing setting included, is monthly, as in CreaPeriode.
+			string sPer=RecupVariableSetting("periode");
+			return (sPer=="3" || sPer=="6") ? sPer : "1";
 		}
 		/// <summary>
 		/// Récupère l'année de référence du programme
@@ -176,9 +178,11 @@ namespace configuration
 				iMois=(OPeriode.SelectedIndex+1) * Convert.ToInt32(RecupPer());
 			}
 			
-			if (iMois<0)
+			// With no selection and no matching text, the first period is taken, the one whose
+			// label RenvoiLib returns.
+			if (iMois<=0)
 			{
-				iMois=1;
+				iMois=Convert.ToInt32(RecupPer());
 			}
 			//Si il s'agit de la période de test
 			if (OPeriode.SelectedIndex == OPeriode.Items.Count - 1)

@@ -457,8 +457,6 @@ namespace moduleRSF {
                 // Reset before the run so a failed processing cannot leave an earlier successful
                 // state enabling export of stale files.
                 EtatTraitement = false;
-                // The cursor is only restored on the success path; after an exception the wait
-                // cursor stays until something else resets it.
                 Cursor = Cursors.WaitCursor;
                 sbEtap.Text = "Traitement en cours... Cette étape peut durer quelques minutes. Veuillez patienter..";
                 // Processing only starts if the reference file A:\IMAGE exists after the prompt;
@@ -485,8 +483,9 @@ namespace moduleRSF {
                 FileInfo LogFact = new FileInfo(sLogFact);
                 FileInfo LogPreTt = new FileInfo(sLogPreTt);
                 // 52428800 bytes is 50 × 1024 × 1024, the 50 MB limit in the message. Smaller logs
-                // open automatically; larger ones only if the user agrees.
-                if (LogFact.Length > 52428800) { // Limit 50 Mo
+                // open automatically, and a missing one gets the menu's message; larger ones only if
+                // the user agrees.
+                if (LogFact.Exists && LogFact.Length > 52428800) { // Limit 50 Mo
                     if (MessageBox.Show("Le fichier de rapport 'Erreurs sur factures' est volumineux (plus de 50 Mo).\r\nVoulez-vous le consulter maintenant ?", "Avertissement", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes) {
                         // PerformClick reuses the menu handler, which shows a message instead of
                         // failing when the log was not produced.
@@ -496,7 +495,7 @@ namespace moduleRSF {
                     mniLogFact.PerformClick();
                 }
                 // Ouverture du log de contrôle premier ticket
-                if (LogPreTt.Length > 52428800) { // Limit 50 Mo
+                if (LogPreTt.Exists && LogPreTt.Length > 52428800) { // Limit 50 Mo
                     if (MessageBox.Show("Le fichier de rapport 'Contrôle des enregistrements de facture' est volumineux (plus de 50 Mo).\r\nVoulez-vous le consulter maintenant ?", "Avertissement", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes) {
                         mniLogTtPrel.PerformClick();
                     }
@@ -510,6 +509,8 @@ namespace moduleRSF {
                 MessageBox.Show(sbEtap.Text, "Information", MessageBoxButtons.OK, MessageBoxIcon.Information);
             } catch (Exception Erreur) {
                 MessageBox.Show(Erreur.Message, "Traitement erroné", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                EtatTraitement = false;
+                Cursor = Cursors.Default;
                 sbEtap.Text = "Traitement interrompu";
             }
         }
@@ -691,10 +692,12 @@ namespace moduleRSF {
                 // line shorter than that span throws and is reported as an identifier error.
                 if (sRowFic != null) sFiness = sRowFic.Substring(OFmtRSF_A.POS_FINESS, OFmtRSF_A.LG_FINESS);
             } catch {
+                // The previous file's identifier is not kept for this one.
+                sFiness = string.Empty;
                 throw new OException("Problème dans la récupération du FINESS de l'établissement");
             } finally {
-                // Runs even when reading fails, so the last identifier held (possibly the one from
-                // the previous file or the ini) is written back to the ini and shown in the title.
+                // Runs even when reading fails, so the identifier held (empty after a failure) is
+                // written to the ini and shown in the title.
                 OIni.IniWriteValue("Param", "Finess", sFiness);
                 Text = RenvoiParametres();
                 srFicEntRsfMoy.Close();

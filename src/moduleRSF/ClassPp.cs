@@ -436,6 +436,8 @@ namespace moduleRSF
 				Initialise();	
 				this.Text = RenvoiParametres();	
 				sSignature = OTraitCurr.CalcCtlVersion(OConfCurr);
+				// Each launch makes its own processing object.
+				OTraitCurr.Dispose();
 				// The disk is unmounted and then mounted again; ClassPp_Closing unmounts it when
 				// drive A: is mapped.
 				VirtualFoin VirtualDisk = new VirtualFoin();
@@ -604,13 +606,16 @@ namespace moduleRSF
 			catch(System.Exception exc)
 			{
 				MessageBox.Show(exc.Message,"Traitement erroné",MessageBoxButtons.OK, MessageBoxIcon.Warning);
+				// A failure after Exportation leaves the path fields of the previous launch, so
+				// export stays refused.
+				EtatTraitement = false;
 				sbEtap.Text = "Traitement interrompu";
 				this.Cursor = System.Windows.Forms.Cursors.Default;
 			}
 			finally
 			{
 				// Runs on success and failure alike. After a failure, the path fields keep their
-				// values from the previous successful launch.
+				// values from the previous successful launch, which export no longer offers.
 				OTraitCurr.Dispose();
 			}			
 		}
@@ -681,7 +686,7 @@ namespace moduleRSF
 			finally
 			{
 				// Runs whether the dialog succeeded or failed.
-				OApps.Close();
+				OApps.Dispose();
 			}
 		}
 
@@ -721,7 +726,7 @@ namespace moduleRSF
 			}
 			finally
 			{
-				OPer.Close();
+				OPer.Dispose();
 			}
 		}
 
@@ -741,12 +746,12 @@ namespace moduleRSF
 		private void btExp_Click(object sender, System.EventArgs e)
 		{
 			fbdSvExp.Description = "Enregistrement du fichier d\'export";				
-			FileInfo OFicInfo = new FileInfo(sFicExp);
 
 			try
 			{
 				if(EtatTraitement)
 				{
+					FileInfo OFicInfo = new FileInfo(sFicExp);
 					switch(fbdSvExp.ShowDialog())
 					{
 						case DialogResult.Cancel:
@@ -897,6 +902,8 @@ namespace moduleRSF
 			}
 			catch
 			{
+				// The previous file's FINESS is not kept for this one.
+				sFiness = string.Empty;
 				throw new OException("Problème dans la récupération du FINESS de l\'établissement");
 			}
 			finally

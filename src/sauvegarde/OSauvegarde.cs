@@ -119,15 +119,14 @@ namespace sauvegarde
             cSepDate[0] = '/';
             cSepDate[1] = ':';
 
-            // Splits the culture's short date on '/' (':' is also listed), so the order of day and
-            // month follows the current culture; at least three parts are needed or the indexing
-            // below throws.
-            sDtTime = dDateDuJour.Date.ToString("d").Split(cSepDate);
+            // Splits the date, written day/month/year whatever the culture, on '/' (':' is also
+            // listed).
+            sDtTime = dDateDuJour.Date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture).Split(cSepDate);
             string[] strRes = new string[6];
             strRes[0] = sDtTime[0].PadLeft(2, '0');
             strRes[1] = sDtTime[1].PadLeft(2, '0');
-            // Worked case: a short date written 5/3 followed by the year gives 05, 03 and the
-            // year; at 9:05:07 the hour, minute and second then add 090507.
+            // Worked case: 5 March gives 05, 03 and the year; at 9:05:07 the hour, minute and
+            // second then add 090507.
             strRes[2] = sDtTime[2].PadLeft(4, '0');
             strRes[3] = dDateDuJour.Hour.ToString().PadLeft(2, '0');
             strRes[4] = dDateDuJour.Minute.ToString().PadLeft(2, '0');
@@ -150,8 +149,8 @@ namespace sauvegarde
             }
             catch (Exception exc)
             {
-                // The wrapper carries the caught exception's message and its inner exception.
-                throw (new commun.OException("Problème dans la création des fichiers de sauvegarde" + System.Environment.NewLine + exc.Message, exc.InnerException));
+                // The wrapper carries the caught exception's message and the exception itself.
+                throw (new commun.OException("Problème dans la création des fichiers de sauvegarde" + System.Environment.NewLine + exc.Message, exc));
             }
         }
         /// <summary>
@@ -171,7 +170,7 @@ namespace sauvegarde
         public void CreaFicSignDatim(string[] sZipSauvIn, string[] sZipSauvOut)
         {
             // The writer opened below truncates sgndatim.ver before anything is hashed, and it is
-            // closed only in the finally block.
+            // closed in the finally block, which also empties temp2 when a copy fails.
             ArrayList myCollection = new ArrayList();
             String sDirWksTemp = OConfCurr.sDirWks + @"\temp2";
             //Flux d'éxcirture de la signature
@@ -186,28 +185,28 @@ namespace sauvegarde
             {
                 Directory.CreateDirectory(sDirWksTemp);
             }
-            //Construit le dossier ou sont présents les fichiers à vérifier
-            for (int iCptCollection = 0; iCptCollection < myCollection.Count; iCptCollection++)
-            {
-                String sFicNom = myCollection[iCptCollection].ToString();
-                String[] sLigneFic = sFicNom.Split('\\', '/');
-                // Only the short name is kept, so the files are flattened into temp2.
-                string sLigne = sLigneFic[sLigneFic.Length - 1];
-
-                // Report files ending in .err.txt, .dif.txt or .log.txt are left out of the
-                // signature; every other file is copied.
-                if (!(sLigne.EndsWith(".err.txt") || sLigne.EndsWith(".dif.txt") || sLigne.EndsWith(".log.txt")))
-                {
-                    // Copy does not overwrite, so a short name found in both the input and output
-                    // lists makes it throw.
-                    File.Copy(myCollection[iCptCollection].ToString(), sDirWksTemp + @"\" + sLigne);
-                }
-            }
-            //Récupère tous le fichier
-            string[] sZipWks = Directory.GetFiles(sDirWksTemp);
-            //Calcul la signature datim
             try
             {
+                //Construit le dossier ou sont présents les fichiers à vérifier
+                for (int iCptCollection = 0; iCptCollection < myCollection.Count; iCptCollection++)
+                {
+                    String sFicNom = myCollection[iCptCollection].ToString();
+                    String[] sLigneFic = sFicNom.Split('\\', '/');
+                    // Only the short name is kept, so the files are flattened into temp2.
+                    string sLigne = sLigneFic[sLigneFic.Length - 1];
+
+                    // Report files ending in .err.txt, .dif.txt or .log.txt are left out of the
+                    // signature; every other file is copied.
+                    if (!(sLigne.EndsWith(".err.txt") || sLigne.EndsWith(".dif.txt") || sLigne.EndsWith(".log.txt")))
+                    {
+                        // Copy does not overwrite, so a short name found in both the input and
+                        // output lists makes it throw.
+                        File.Copy(myCollection[iCptCollection].ToString(), sDirWksTemp + @"\" + sLigne);
+                    }
+                }
+                //Récupère tous le fichier
+                string[] sZipWks = Directory.GetFiles(sDirWksTemp);
+                //Calcul la signature datim
                 // The signature is computed over the copies found in temp2, not over the original
                 // paths.
                 sSngDATIM = new UtilPOP.ControlIntegrite().CalculVersion(sZipWks);
@@ -220,7 +219,7 @@ namespace sauvegarde
             }
             catch (Exception exc)
             {
-                throw (new commun.OException("Problème dans le calcul de la signature DATIM " + System.Environment.NewLine + exc.Message, exc.InnerException));
+                throw (new commun.OException("Problème dans le calcul de la signature DATIM " + System.Environment.NewLine + exc.Message, exc));
             }
             finally
             {

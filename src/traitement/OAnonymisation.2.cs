@@ -70,14 +70,16 @@ namespace traitement
         }
 
         /// <summary>
-        /// Writes one anonymised line per input line so that CreaAno can pair them by position; a
-        /// non-A record repeats the last A result.
+        /// Writes one anonymised line per input line but a header first line, so that CreaAno can
+        /// pair them by position; a non-A record repeats the last A result.
         /// </summary>
         public void CreaAnoInter(string sDir)
         {
             StreamReader sr = new StreamReader(sFicUtil, Encoding.Default);
             StreamWriter sw = new StreamWriter(sDir + sFicAnoTemp, false, Encoding.Default);
             string sEnrgt = string.Empty;
+            // No result of an earlier file is written for this one.
+            sSignCurr = string.Empty;
             try
             {
                 if((sEnrgt = sr.ReadLine()) != null)
@@ -193,8 +195,8 @@ namespace traitement
         }
         
         /// <summary>
-        /// Line counts of the source and the temp file must match; a shorter temp file throws at
-        /// Substring.
+        /// Line counts of the source, less a header first line, and the temp file must match; a
+        /// shorter temp file throws at Substring.
         /// </summary>
         public void CreaAno(string sDirWks, string sDirSauvOut)
         {
@@ -203,10 +205,18 @@ namespace traitement
             StreamWriter sw = new StreamWriter(sDirSauvOut + sFicAnoDef, false, Encoding.Default);
             string sEnrgt = string.Empty;
             string sEnrgtAno = string.Empty;
+            int iLigne = 0;
             try
             {
                 while((sEnrgt = sr.ReadLine()) != null)
                 {
+                    // The temp-file builders skip a header first line, so it is copied as it is.
+                    ORSFCurr.Typage(sEnrgt.Substring(0, 1));
+                    if(iLigne++ == 0 && sEnrgt.Length == ORSF.ENTETE && ORSFCurr.sFmt == "X")
+                    {
+                        sw.WriteLine(sEnrgt);
+                        continue;
+                    }
                     sEnrgtAno = srAnoTemp.ReadLine();
                     // Output is chars 8-24 of the anonymised value, then chars 4-7, then the
                     // source line from position 7; the anonymised value needs at least 25 chars.

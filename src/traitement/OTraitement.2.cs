@@ -246,6 +246,7 @@ namespace traitement
 		{
 			// The parts here are ordered finess, quarter, year, unlike TraitFacture's finess,
 			// year, period.
+			Initialise(sFiness, sTrimestre, sAnnee);
 			string sParam = sFiness +  "." + sTrimestre + "." + sAnnee;
 			Parametrage(sParam);
 
@@ -359,9 +360,9 @@ namespace traitement
 			{
 				FicSortie.Close();
 				FicEntree.Close();
-				// The temporary copy is removed and the error is swallowed, so a run still
-				// finishes without headers.
-				File.Delete(sLogVoulu + ".def.txt");
+				// The temporary copy is removed, unless it is all that is left of the log, and the
+				// error is swallowed, so a run still finishes without headers.
+				if (File.Exists(sLogVoulu)) File.Delete(sLogVoulu + ".def.txt");
 			}
 		}
 

@@ -288,9 +288,9 @@ namespace traitement
 
         public void TraitFactureVidHosp(string sFiness, string sTrimestre, string sAnnee)
         {
-            // The stem here is finess, period, year, an order different from TraitFacture.
-            // Initialise is not called, so the stored finess, period and year used in the log
-            // headers keep their earlier values.
+            // The stem here is finess, period, year, an order different from TraitFacture. The
+            // stored finess, period and year are those the log headers show.
+            Initialise(sFiness, sTrimestre, sAnnee);
             string sParametres = sFiness + "." + sTrimestre + "." + sAnnee;
 
             Parametrage(sParametres);
@@ -412,11 +412,12 @@ namespace traitement
             }
             catch
             {
-                // Any failure is swallowed here: the streams are closed, the side file is deleted,
-                // and the log keeps whatever state it had reached.
+                // Any failure is swallowed here: the streams are closed and the log keeps whatever
+                // state it had reached; the side file is deleted unless it is all that is left of
+                // the log.
                 fLogFactEnt.Close();
                 fLogFactBase.Close();
-                File.Delete(sLogVoulu + ".def.txt");
+                if (File.Exists(sLogVoulu)) File.Delete(sLogVoulu + ".def.txt");
             }
         }
 

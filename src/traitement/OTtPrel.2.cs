@@ -104,12 +104,16 @@ namespace traitement
 								sLigne = sLigne.Remove(10, 2);
 							}
 						}
-						sbVid.Append (sLigne.Substring(0,10));
 						// Characters 10 to 16 are replaced with the running count of "A" records,
-						// zero-padded to 7 digits, e.g. 0000003.
-						sbVid.Append (k.ToString ("0000000"));
-						sbVid.Append (sLigne.Substring(17,sLigne.Length - 17));
-						sLigne = sbVid.ToString ();
+						// zero-padded to 7 digits, e.g. 0000003; a shorter line is left as it is
+						// for the length check to report.
+						if (sLigne.Length >= 17)
+						{
+							sbVid.Append (sLigne.Substring(0,10));
+							sbVid.Append (k.ToString ("0000000"));
+							sbVid.Append (sLigne.Substring(17,sLigne.Length - 17));
+							sLigne = sbVid.ToString ();
+						}
 
 						//Vérification de la longueur des enregistrements
 						if (TypeFic.sFmt == "X")
@@ -119,7 +123,7 @@ namespace traitement
 						}
 						else if (TypeFic.iLong != sLigne.Length)
 						{
-							FicDefini.WriteLine("ligne n°{2} [LONGUEUR INCORRECTE :{1} car trouvés, {0} car attendus] :"+sLigne, TypeFic.iLong,sLigne.Length,i.ToString("########0"));
+							FicDefini.WriteLine("ligne n°{2} [LONGUEUR INCORRECTE :{1} car trouvés, {0} car attendus] :{3}", TypeFic.iLong,sLigne.Length,i.ToString("########0"),sLigne);
 							j++;
 						}
 						else

@@ -182,7 +182,7 @@ namespace traitement
                                     // is logged with both lengths.
                                     if (OdTypRSF.iLong != sLigne.Length)
                                     {
-                                        fLog.WriteLine("ligne n°{2} [LONGUEUR INCORRECTE :{1} car trouvés, {0} car attendus] :" + sLigne, OdTypRSF.iLong, sLigne.Length, iLigne.ToString("########0"));
+                                        fLog.WriteLine("ligne n°{2} [LONGUEUR INCORRECTE :{1} car trouvés, {0} car attendus] :{3}", OdTypRSF.iLong, sLigne.Length, iLigne.ToString("########0"), sLigne);
                                         iErr++; //Incrementation de la variable iErr
                                     }
                                     else
@@ -335,7 +335,7 @@ namespace traitement
                                     // shortening of A records.
                                     if(OdTypRSF.iLong!=sLigne.Length)
                                     {
-                                        fLog.WriteLine("ligne n°{2} [LONGUEUR INCORRECTE :{1} car trouvés, {0} car attendus] :" + sLigne, OdTypRSF.iLong, sLigne.Length, iLigne.ToString("########0"));
+                                        fLog.WriteLine("ligne n°{2} [LONGUEUR INCORRECTE :{1} car trouvés, {0} car attendus] :{3}", OdTypRSF.iLong, sLigne.Length, iLigne.ToString("########0"), sLigne);
                                         iErr++; //Incrementation de la variable iErr
                                     }
                                     else

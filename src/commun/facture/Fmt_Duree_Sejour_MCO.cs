@@ -49,7 +49,7 @@ namespace commun.facture
 		/// than the MCO ones (19, 51, 17).
 		/// </summary>
 		public static int LG_NUM_ENTREE=9;
-		public static int POS_NUMADMINSEJ=9;
+		public static int POS_NUMADMINSEJ=10;
 		public static int POS_NUM_SECU=21;
 		public static int POS_DAT_NAIS=53;
 		public static int POS_SEXE=19;

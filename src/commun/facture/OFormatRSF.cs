@@ -12,7 +12,7 @@ namespace commun.facture
 		/// length of 9 vs 7.
 		/// </summary>
 		static public int LG_NUM_ENTREE = 9;
-		static public int POS_NUMADMINSEJ = 9;
+		static public int POS_NUMADMINSEJ = 10;
 
 		public OFmtRSF_A_SSR()
 		{

@@ -131,7 +131,10 @@ namespace configuration {
 		/// </summary>
 		/// <returns>la valeur du parametre periode</returns>
 		private string RecupPer () {
-			return RecupVariableSetting("periode");
+			// Anything but 3 or 6 months, a missing setting included, is monthly, as in CreaPeriode.
+			string
+				sPer = RecupVariableSetting("periode");
+			return (sPer == "3" || sPer == "6") ? sPer : "1";
 		}
 
 		/// <summary>
@@ -189,10 +192,10 @@ namespace configuration {
  else {
 				iTrim = (OPeriode.SelectedIndex + 1) * System.Convert.ToInt32(this.RecupPer());
 			}
-			// With no selection, (-1+1) × periode is 0, so this clamp only catches a negative
-			// periode setting.
-			if (iTrim < 0) {
-				iTrim = 1;
+			// With no selection and no matching text, the first period is taken, the one whose
+			// label RenvoiLib returns.
+			if (iTrim <= 0) {
+				iTrim = System.Convert.ToInt32(this.RecupPer());
 			}
 			if (OPeriode.SelectedIndex == OPeriode.Items.Count - 1) {
 				//dernier élément de la liste, test
