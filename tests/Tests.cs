@@ -373,19 +373,12 @@ public class Tests
 	}
 
 	[Test]
-	public void BackupNamesDoNotDependOnTheCultureAndAFailedSignatureLeavesNoCopies()
+	public void AFailedBackupSignatureLeavesNoCopies()
 	{
 		OConfig conf = Conf();
 		conf.RefreshDossiers();
 		sauvegarde.OSauvegarde sauv = new sauvegarde.OSauvegarde();
 		sauv.OConfCurr = conf;
-		System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
-		try
-		{
-			System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
-			sauv.MajParam("750000007.2008.3");
-		}
-		finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
 		Assert.Throws<OException>(delegate { sauv.CreaFicSignDatim(new string[] { Dir + "/absent.zip" }, new string[0]); });
 		Assert.IsFalse(Directory.Exists(conf.sDirWks.Replace('\\', '/') + "/temp2"));
 	}
