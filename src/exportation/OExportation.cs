@@ -6,7 +6,7 @@
  * uses OConfCurr.sDirExp and the stored name.
  */
 using System;
-using ATIHZip = commun.ZipLib64;
+using commun;
 using GestionArchivePop;
 
 namespace exportation
@@ -28,7 +28,7 @@ namespace exportation
 	/// Le format de sortie devra être basé sur la classe
 	/// OErrSys ou OErrGest et OErrControl pour l'affichage
 	/// </summary>
-	public class OExportation : ATIHZip
+	public class OExportation : ZipLib64
 	{
 		configuration.OConfig		MyConfig;
 		GestionArchivePop.ePOPArchive	OArchive;

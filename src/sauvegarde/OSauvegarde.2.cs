@@ -3,14 +3,14 @@ using System.Collections;
 using System.IO;
 using System.CodeDom.Compiler;
 using System.Text;
-using com = commun.QUATEVIAZipLib64;
+using commun;
 using cnf = configuration;
 using util = UtilPOP;
 
 
 namespace sauvegarde
 {
-	public class OSauvegarde : com
+	public class OSauvegarde : ZipLib64
 	{
 
 		public OSauvegarde()
@@ -98,8 +98,8 @@ namespace sauvegarde
         {
             try
             {
-                com.ArchiverDossier(sDirIn, OConfCurr.sDirSauv + sNomSauvIn);
-                com.ArchiverDossier(sDirOut, OConfCurr.sDirSauv + sNomSauvOut);
+                ZipLib64.ArchiverDossier(sDirIn, OConfCurr.sDirSauv + sNomSauvIn);
+                ZipLib64.ArchiverDossier(sDirOut, OConfCurr.sDirSauv + sNomSauvOut);
             }
             catch (Exception oExcept)
             {

@@ -11,9 +11,8 @@
 using System;
 using System.CodeDom.Compiler;
 using System.Runtime.InteropServices;
-using Fic = System.IO;
-using Sp = System.Text.StringBuilder;
-using Enc = System.Text.Encoding;
+using System.IO;
+using System.Text;
 
 namespace traitement
 {
@@ -28,7 +27,7 @@ namespace traitement
 		string					FicAnoDef;
 		string					FicAno;
 		commun.facture.ORSFType	ORSFCurr;
-		Sp						sbInter;
+		StringBuilder			sbInter;
 		string					sSignCurr;
 		TempFileCollection		TmpCol;
 
@@ -38,7 +37,7 @@ namespace traitement
 		public OAnonymisation()
 		{
 			ORSFCurr=new commun.facture.ORSFType();
-			sbInter=new Sp(255);
+			sbInter=new StringBuilder(255);
 			TmpCol=new TempFileCollection();
 			// Temporary paths are built from the collection's base path and registered with
 			// keepFile false, so Dispose removes them.
@@ -117,8 +116,8 @@ namespace traitement
 		public void CreaAnoInter()
 		{
 			string sLigne=string.Empty;
-			Fic.StreamReader FicUtil = new Fic.StreamReader(sFicUtil, Enc.Default);
-			Fic.StreamWriter FicAnoVid = new Fic.StreamWriter(sFicAnoTemp, false, Enc.Default);
+			StreamReader FicUtil = new StreamReader(sFicUtil, Encoding.Default);
+			StreamWriter FicAnoVid = new StreamWriter(sFicAnoTemp, false, Encoding.Default);
 			
 			try 
 			{
@@ -184,8 +183,8 @@ namespace traitement
 			// sVidInter carries the last A key forward, so each non-A line repeats the key of the
 			// A record before it. Lines before any A record get an empty string.
 			string sLigne=string.Empty, sVidInter="";
-			Fic.StreamReader FicUtil = new Fic.StreamReader(sFicUtil, Enc.Default);
-			Fic.StreamWriter FicAnoVid = new Fic.StreamWriter(sFicVidHosp, false, Enc.Default);
+			StreamReader FicUtil = new StreamReader(sFicUtil, Encoding.Default);
+			StreamWriter FicAnoVid = new StreamWriter(sFicVidHosp, false, Encoding.Default);
 			
 			try 
 			{
@@ -225,8 +224,8 @@ namespace traitement
 		private void CreaAnohosp()
 		{
 			string	sLigne=string.Empty;
-			Fic.StreamReader	FicAnoVid=new Fic.StreamReader(sFicVidHosp, Enc.Default);
-			Fic.StreamWriter	FicAnoTemp=new Fic.StreamWriter(sFicAnoTemp, false, Enc.Default);
+			StreamReader	FicAnoVid=new StreamReader(sFicVidHosp, Encoding.Default);
+			StreamWriter	FicAnoTemp=new StreamWriter(sFicAnoTemp, false, Encoding.Default);
 			
 			try 
 			{
@@ -257,10 +256,10 @@ namespace traitement
 			string			sLigne=string.Empty;
 			string			sLigneAno=string.Empty;
 			string			FApseudo=string.Empty;
-			Fic.StreamReader	FicUtil=new Fic.StreamReader(sFicUtil, Enc.Default);
-			Fic.StreamReader	FicAnoTemp=new Fic.StreamReader(sFicAnoTemp, Enc.Default);
-			Fic.StreamWriter	FicAnoDef=new Fic.StreamWriter(sDirSauvOut+this.sFicAnoDef, false, Enc.Default);
-			Fic.StreamWriter	FicAno=new Fic.StreamWriter(sDirSauvOut+this.sFicAno, false, Enc.Default);
+			StreamReader	FicUtil=new StreamReader(sFicUtil, Encoding.Default);
+			StreamReader	FicAnoTemp=new StreamReader(sFicAnoTemp, Encoding.Default);
+			StreamWriter	FicAnoDef=new StreamWriter(sDirSauvOut+this.sFicAnoDef, false, Encoding.Default);
+			StreamWriter	FicAno=new StreamWriter(sDirSauvOut+this.sFicAno, false, Encoding.Default);
 
 			try 
 			{
@@ -301,7 +300,7 @@ namespace traitement
 		{
 			IntPtr		inbCar = IntPtr.Zero;
 			IntPtr		CodeRetour = IntPtr.Zero;
-			Sp			ResultBufferID=new Sp(255);
+			StringBuilder	ResultBufferID=new StringBuilder(255);
 			
 			try 
 			{
@@ -354,7 +353,7 @@ namespace traitement
 			// Deletes each registered temporary file; File.Delete does nothing for a file that
 			// does not exist.
 			foreach(string s in TmpCol)
-				Fic.File.Delete(s);
+				File.Delete(s);
 			TmpCol.Delete();
 		}
 		/// <summary>
@@ -370,6 +369,6 @@ namespace traitement
 		/// <param name="CodeRetour">le 4° paramètre : pointeur contenant la valeur 0 si pas d'erreurs, ou différent de 0</param>
 		/// <remarks>Les paramètres de retour sont à récupérer en lecture</remarks>
 		[DllImport("magic.dll", EntryPoint="fabanohosp", CallingConvention=CallingConvention.StdCall)]
-		private static extern void fabanohosp( string vidhosp, Sp anohosp, IntPtr inbCar, IntPtr CodeRetour);
+		private static extern void fabanohosp( string vidhosp, StringBuilder anohosp, IntPtr inbCar, IntPtr CodeRetour);
 	}
 }
