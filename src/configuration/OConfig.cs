@@ -238,11 +238,11 @@ namespace configuration
         }
         public Color RecupBackGrdCfg()
         {
-            Color BackGroung;
+            Color BackGround;
 
             // Stays the system control colour when no xml file exists or its content cannot be
             // read.
-            BackGroung = Color.FromKnownColor(KnownColor.Control);
+            BackGround = Color.FromKnownColor(KnownColor.Control);
 
             DirectoryInfo di;
 
@@ -267,7 +267,7 @@ namespace configuration
                             Couleurs = sBackGround.Split(';');
                             // A missing part or a number outside a byte throws and is caught
                             // below, leaving the colour from the last good entry or the default.
-                            BackGroung = Color.FromArgb(Convert.ToByte(Couleurs[0]), Convert.ToByte(Couleurs[1]), Convert.ToByte(Couleurs[2]));
+                            BackGround = Color.FromArgb(Convert.ToByte(Couleurs[0]), Convert.ToByte(Couleurs[1]), Convert.ToByte(Couleurs[2]));
                         }
                     }
                 }
@@ -280,7 +280,7 @@ namespace configuration
                     reader.Close();
                 }
             }
-            return BackGroung;
+            return BackGround;
         }
         public string RenvoiVersionLogiciel()
         {

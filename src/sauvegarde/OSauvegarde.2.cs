@@ -49,13 +49,13 @@ namespace sauvegarde
             }
         }
 
-        public String sSngDATIM
+        public String sSgnDATIM
         {
             get { return SIGDATIM; }
             set { SIGDATIM = value; }
         }
 
-        public String sSngCNAM
+        public String sSgnCNAM
         {
             get { return SIGCNAM; }
             set { SIGCNAM = value; }
@@ -150,11 +150,11 @@ namespace sauvegarde
             String[] FicSauv = Directory.GetFiles(sDirWrk);
             try
             {
-                sSngDATIM = util.ControlIntegrite.CalculVersion(FicSauv);
-                oStream.WriteLine(sSngDATIM);
-                // The second line holds whatever sSngCNAM was set to beforehand; it is empty when
+                sSgnDATIM = util.ControlIntegrite.CalculVersion(FicSauv);
+                oStream.WriteLine(sSgnDATIM);
+                // The second line holds whatever sSgnCNAM was set to beforehand; it is empty when
                 // it was never set.
-                oStream.WriteLine(sSngCNAM);
+                oStream.WriteLine(sSgnCNAM);
             }
             catch (Exception oExcept)
             {

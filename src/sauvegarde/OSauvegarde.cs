@@ -2,7 +2,7 @@
  * Builds the backup zips for one processing run and the signature file that goes with them.
  * MajParam must run first. It stamps the run's parameters with the current date and time to name
  * the input and output archives that CreaSauvegarde writes under sDirSauv. CreaFicSignDatim hashes
- * a flat copy of the backed-up files. It writes that value, then the sSngCNAM value set beforehand
+ * a flat copy of the backed-up files. It writes that value, then the sSgnCNAM value set beforehand
  * by the caller, to sgndatim.ver in sDirSauvOut. Initialise registers that signature file in a
  * TempFileCollection so that Dispose deletes it.
  */
@@ -66,12 +66,12 @@ namespace sauvegarde
             // The path is rebuilt from OConfCurr on each read, so OConfCurr must be set first.
             get { return OConfCurr.sDirSauvOut + @"\sgndatim.ver"; }
         }
-        public string sSngDATIM
+        public string sSgnDATIM
         {
             get { return SIGDATIM; }
             set { SIGDATIM = value; }
         }
-        public string sSngCNAM
+        public string sSgnCNAM
         {
             get { return SIGCNAM; }
             set { SIGCNAM = value; }
@@ -209,12 +209,12 @@ namespace sauvegarde
                 //Calcul la signature datim
                 // The signature is computed over the copies found in temp2, not over the original
                 // paths.
-                sSngDATIM = new UtilPOP.ControlIntegrite().CalculVersion(sZipWks);
+                sSgnDATIM = new UtilPOP.ControlIntegrite().CalculVersion(sZipWks);
                 //Ecrit les signatures
-                myOutFile.WriteLine(sSngDATIM);
+                myOutFile.WriteLine(sSgnDATIM);
                 // The file ends up with two lines: this run's signature, then the value held in
-                // sSngCNAM.
-                myOutFile.WriteLine(sSngCNAM);
+                // sSgnCNAM.
+                myOutFile.WriteLine(sSgnCNAM);
                
             }
             catch (Exception exc)

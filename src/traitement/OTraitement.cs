@@ -431,7 +431,7 @@ namespace traitement
                 // The backup object needs the configuration for its paths, and needs sSgnCNAM
                 // before CreaFicSignDatim writes it.
                 OSauv.OConfCurr = OConf;
-                OSauv.sSngCNAM = sSgnCNAM;
+                OSauv.sSgnCNAM = sSgnCNAM;
 
                 // Every .txt file in the log folder is copied into sDirSauvOut, so the logs travel
                 // in the output archive. CreaFicSignDatim then leaves those ending in .log.txt out
@@ -446,7 +446,7 @@ namespace traitement
                 // The folder listings are taken at this call, after the archives have been written
                 // to sDirSauv.
                 OSauv.CreaFicSignDatim(Directory.GetFiles(OConf.sDirSauvIn), Directory.GetFiles(OConf.sDirSauvOut));
-                sSgnDATIM = OSauv.sSngDATIM;
+                sSgnDATIM = OSauv.sSgnDATIM;
 
 
 

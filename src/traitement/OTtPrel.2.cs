@@ -10,7 +10,7 @@ namespace traitement
 		private string FicLog;
 		private string FicGen;
 		private string FicUtil;
-		private bool LigErrEGLigFic = false;
+		private bool TtOk = false;
 
 		public OTtPrel()
 		{}
@@ -36,8 +36,8 @@ namespace traitement
 		}
 		public bool bTtOk
 		{
-			get{return LigErrEGLigFic;}
-			set{ LigErrEGLigFic = value ;}
+			get{return TtOk;}
+			set{ TtOk = value ;}
 		}
 		//===============================
 		// METHODES

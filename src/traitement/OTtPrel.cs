@@ -31,7 +31,7 @@ namespace traitement
         /// <summary>
         /// True when at least one line was not counted as an error; set at the end of each control.
         /// </summary>
-        private bool LigErrEGLigFic;
+        private bool TtOk;
         #endregion
 
         #region Constructeur par défaut
@@ -76,8 +76,8 @@ namespace traitement
         /// </summary>
         public bool bTtOk
         {
-            get { return LigErrEGLigFic; }
-            set { LigErrEGLigFic = value; }
+            get { return TtOk; }
+            set { TtOk = value; }
         }
         #endregion
         #region methodes publiques
