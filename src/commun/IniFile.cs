@@ -49,7 +49,7 @@ namespace commun
 			// Values longer than 254 characters are cut off by the 255-character buffer; a missing
 			// key yields "".
 			StringBuilder temp = new StringBuilder(255);
-			int i = GetPrivateProfileString(Section,Key,"",temp,
+			GetPrivateProfileString(Section,Key,"",temp,
 				255, this.path);
 			return temp.ToString();
 		}

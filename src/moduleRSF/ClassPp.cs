@@ -99,7 +99,6 @@ namespace moduleRSF
 			// Requis pour la prise en charge du Concepteur Windows Forms
 			//
 			OConfCurr = new OConfig(System.Windows.Forms.Application.ExecutablePath);
-			string sDirApp = OConfCurr.sDirApp;
 			OGstCurr = new OGestionInterface(); 
 			OGstCurr.OConfCurr = OConfCurr ;
 			EtatTraitement = false;

@@ -473,7 +473,6 @@ namespace traitement
         {
             string[] sListFicsSauv;
             string [] sListFics;
-            string sExt;
 
             // Only the first matching file of each pattern in sDirSauvOut is exported; a pattern
             // with no match is skipped without error.
@@ -489,8 +488,7 @@ namespace traitement
 
                 foreach (string sFicSearch in sListFicsSauv)
                 {
-                    sExt = sFicSearch;
-                    sListFics = Directory.GetFiles(OConf.sDirSauvOut, sExt);
+                    sListFics = Directory.GetFiles(OConf.sDirSauvOut, sFicSearch);
                     if(sListFics.Length>0)
                     {
                         OExp.AjoutExport(sListFics[0]);
