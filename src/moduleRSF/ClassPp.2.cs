@@ -685,7 +685,7 @@ namespace moduleRSF {
                 // the first line long enough to hold it. If the file ends first, ReadLine returns
                 // null and Trim throws, which the catch turns into the identifier error; the null
                 // check below never sees null.
-                while (sRowFic.Trim().Length <= 59) {
+                while (sRowFic.Trim().Length <= ORSF.ENTETE) {
                     sRowFic = srFicEntRsfMoy.ReadLine();
                 }
                 // The identifier is cut at the fixed position and length defined by OFmtRSF_A; a

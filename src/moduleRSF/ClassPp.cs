@@ -890,7 +890,7 @@ namespace moduleRSF
 			{
 				// With an empty file or no long enough line, ReadLine returns null and Trim
 				// throws; the catch turns that into the OException.
-				while(sLigne.Trim().Length <= 59)
+				while(sLigne.Trim().Length <= ORSF.ENTETE)
 				{
 					sLigne = OLecFicRsf.ReadLine();
 				}

@@ -76,7 +76,7 @@ namespace traitement
 					// the error surfaces as the generic message below.
 					TypeFic.Typage(sLigne.Substring(0,1));
 					// A 59-character line is written unchanged as the file header.
-					if (sLigne.Length == 59)
+					if (sLigne.Length == commun.facture.ORSF.ENTETE)
 					{
 						FicGenere.WriteLine(sLigne);					
 						b=true;
@@ -88,7 +88,7 @@ namespace traitement
 							// When the first line is not a 59-character header, a blank
 							// 59-character line is written in its place, so the generated file
 							// always begins with one.
-							FicGenere.WriteLine(sLiLigne.PadLeft(59,' '));
+							FicGenere.WriteLine(sLiLigne.PadLeft(commun.facture.ORSF.ENTETE,' '));
 							b=true;
 						}
 						i++;

@@ -141,7 +141,7 @@ namespace traitement
 
                             // Any 59-character line is taken as a header and written unchanged,
                             // without type or length checks.
-                            if (sLigne.Length == 59)
+                            if (sLigne.Length == ORSF.ENTETE)
                             {
                                 //écrit l'entete dans fichier wks
                                 fWks.WriteLine(sLigne);
@@ -153,7 +153,7 @@ namespace traitement
                                 {
                                     // A blank 59-space header is written once before the first
                                     // data line when the file did not start with one.
-                                    fWks.WriteLine(sLigIso.PadLeft(59, ' '));
+                                    fWks.WriteLine(sLigIso.PadLeft(ORSF.ENTETE, ' '));
                                     IsEntete = true;
                                 }
                                 if (OdTypRSF.sFmt == "A")
@@ -163,9 +163,9 @@ namespace traitement
                                     // 000000003. This happens before the length check, so a
                                     // rejected A still uses up a number.
                                     iCptEnr++;
-                                    sbRSFParam.Append(sLigne.Substring(0, 30));
+                                    sbRSFParam.Append(sLigne.Substring(0, OFmtRSF_A2008.POS_NUM_ENTREE));
                                     sbRSFParam.Append(iCptEnr.ToString("000000000"));
-                                    sbRSFParam.Append(sLigne.Substring(39));
+                                    sbRSFParam.Append(sLigne.Substring(OFmtRSF_A2008.POS_NUM_ENTREE + OFmtRSF_A_MCO2008.LG_NUM_ENTREE));
                                     sLigne = sbRSFParam.ToString();
                                 }
 
@@ -288,7 +288,7 @@ namespace traitement
                         {
                             OdTypRSF.Typage(sLigne.Substring(0,1));
 
-                            if (sLigne.Length == 59)
+                            if (sLigne.Length == ORSF.ENTETE)
                             {
                                 //écrit l'entete dans fichier wks
                                 fWks.WriteLine(sLigne);
@@ -298,7 +298,7 @@ namespace traitement
                             {
                               if(!IsEntete) //Ecriture de l'entete s'il n'en possède pas
                               {
-                                  fWks.WriteLine(sLigIso.PadLeft(59,' '));
+                                  fWks.WriteLine(sLigIso.PadLeft(ORSF.ENTETE,' '));
                                   IsEntete = true;
                               }
                                 if(OdTypRSF.sFmt=="A")
