@@ -9,7 +9,7 @@ SOURCES = src/Properties/AssemblyInfo.cs src/NOMNAMESPACE/NOMCLASSE.cs \
 	src/traitement/OTraitement.cs src/traitement/OControl.cs \
 	src/configuration/frPeriode.cs src/configuration/Apropos.cs src/configuration/OConfig.cs \
 	src/configuration/format/OGestionI.cs src/commun/OException.cs src/commun/IniFile.cs \
-	src/commun/facture/Fmt_Duree_Sejour_MCO.cs src/moduleRSF/ClassPp.cs \
+	src/commun/facture/OFmtRSF.cs src/moduleRSF/ClassPp.cs \
 	src/sauvegarde/OSauvegarde.cs src/exportation/OExportation.cs
 # Files whose hash is the application signature, in OTraitement.CalcCtlVersion's order.
 SIGNED = ANO1.dll QUATEVIAZipLib64.dll ControlIntegrite.dll GestionArchivePOP.dll lecletc.dll magic.dll preface.exe ZipLib64.dll
