@@ -66,7 +66,7 @@ namespace UtilPOP
 			{
 				// Each byte is padded to 10 bits so it splits into exactly two 5-bit digits; e.g.
 				// 255 gives "0011111111", groups 00111 and 11111, so "7V".
-				sMD5 += BinToBase32(IntToBin(System.Convert.ToInt32(aTable[i]), 10));		
+				sMD5 += BinToBase32(IntToBin(aTable[i], 10));		
 			}
 			return sMD5;
 		}
@@ -78,7 +78,7 @@ namespace UtilPOP
 			aTable = OMD5.ComputeHash(aTable);
 			for(int i = 0; i < aTable.Length; i++)
 			{
-				sMD5 += BinToBase32(IntToBin(System.Convert.ToInt32(aTable[i]), 10));		
+				sMD5 += BinToBase32(IntToBin(aTable[i], 10));		
 			}
 			return sMD5;
 		}
